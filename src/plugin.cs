@@ -25,8 +25,7 @@ public class CompilerPlugin : Rhino.PlugIns.PlugIn
   protected override Rhino.PlugIns.LoadReturnCode OnLoad(ref string errorMessage)
   {
     var rc = base.OnLoad(ref errorMessage);
-    var m = "Welcome to StoneAge";
-    if (!string.IsNullOrWhiteSpace(m)) RhinoApp.WriteLine(m);
+    RhinoApp.WriteLine("Welcome to StoneAge");
     return rc;
   }
 }
